@@ -1,0 +1,330 @@
+using System;
+using System.Runtime.InteropServices;
+using XsIsdbTmm;
+
+namespace TmmConfig
+{
+	/// <summary>
+	/// One transport stream with exactly three layers, A, B and C, at indices 0, 1 and 2.
+	/// GetNumSegments and op_Assign index them directly.
+	/// </summary>
+	public class TIsdbtTs
+	{
+		private int m_iTsId;
+		private tIsdbtBroadcastType m_eBcType;
+		private bool m_bPartial;
+		private bool m_bEmergency;
+		private int m_iIipPid;
+		private bool TMCC;
+		private tGuardItv m_eGuardItv;
+		private tIsdbtMode m_eModeSpecial;
+		private tIsdbtLayer m_eLayerSpecial;
+		//The TMM3x00, TMM4x00 and TMM5x00 support only three hierarchical layers A, B and C
+		private TLayerParams[] m_Layers;
+
+		private TTsSource m_Source;
+
+		//public methods
+		public int TsId
+		{
+			get
+			{
+				return m_iTsId;
+			}
+			set
+			{
+				this.m_iTsId = value;
+			}
+		}
+
+		public tIsdbtBroadcastType BcType
+		{
+			get
+			{
+				return m_eBcType;
+			}
+		}
+
+		public bool Partial
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get
+			{
+				return m_bPartial;
+			}
+			[param: MarshalAs(UnmanagedType.U1)]
+			set
+			{
+				this.m_bPartial = value;
+			}
+		}
+
+		public bool Emergency
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get
+			{
+				return m_bEmergency;
+			}
+			[param: MarshalAs(UnmanagedType.U1)]
+			set
+			{
+				this.m_bEmergency = value;
+			}
+		}
+
+		public int IipPid
+		{
+			get
+			{
+				return m_iIipPid;
+			}
+			set
+			{
+				this.m_iIipPid = value;
+			}
+		}
+
+		public bool UseTmcc
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get
+			{
+				return TMCC;
+			}
+			[param: MarshalAs(UnmanagedType.U1)]
+			set
+			{
+				this.TMCC = value;
+			}
+		}
+
+		public tGuardItv GuardItv
+		{
+			get
+			{
+				return m_eGuardItv;
+			}
+		}
+
+		public tIsdbtMode Mode
+		{
+			get
+			{
+				return m_eModeSpecial;
+			}
+		}
+
+		public tIsdbtLayer LayerOther
+		{
+			get
+			{
+				return m_eLayerSpecial;
+			}
+		}
+
+		public TLayerParams[] Layers
+		{
+			get
+			{
+				return m_Layers;
+			}
+			set
+			{
+				this.m_Layers = value;
+			}
+		}
+
+		public TTsSource Source
+		{
+			get
+			{
+				return m_Source;
+			}
+			set
+			{
+				this.m_Source = value;
+			}
+		}
+
+		//Public methods
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool Equals(TIsdbtTs config)
+		{
+			if (m_iTsId != config.m_iTsId)
+			{
+				return false;
+			}
+			if (m_eBcType != config.m_eBcType)
+			{
+				return false;
+			}
+			if (m_bPartial != config.m_bPartial)
+			{
+				return false;
+			}
+			if (m_bEmergency != config.m_bEmergency)
+			{
+				return false;
+			}
+			if (m_iIipPid != config.m_iIipPid)
+			{
+				return false;
+			}
+
+			//special handling
+			if (TMCC != config.TMCC)
+			{
+				return false;
+			}
+			else if (TMCC)
+			{
+				// Guard interval and mode only count when TMCC is used; otherwise differences in
+				// them are ignored.
+				if (m_eGuardItv != config.m_eGuardItv)
+				{
+					return false;
+				}
+				if (m_eModeSpecial != config.m_eModeSpecial)
+				{
+					return false;
+				}
+			}
+
+			if (m_eLayerSpecial != config.m_eLayerSpecial)
+			{
+				return false;
+			}
+
+			if (m_Source != config.m_Source)
+			{
+				return false;
+			}
+
+			//Arrays vergleichen
+			TLayerParams[] tmp = config.m_Layers;
+			// Layers are compared by index, so the order A, B, C matters.
+			int num_Layers = tmp.Length;
+			if (m_Layers.Length != num_Layers)
+			{
+				return false;
+			}
+			for (int i = 0; i < num_Layers; i++)
+			{
+				if (!m_Layers[i].Equals(tmp[i]))
+				{
+					return false;
+				}
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// Create a TIsdbtTs and assign
+		/// current object to the given Parameters by reference.
+		/// </summary>
+		/// <param name="isdbTs">Parameters.</param>
+		public TIsdbtTs(TIsdbtTs isdbTs)
+		{
+			// op_Assign writes into existing slots, so the array has to exist before it is called.
+			m_Layers = new TLayerParams[3];
+			op_Assign(isdbTs);
+		}
+
+		/// <summary>
+		/// Create a TIsdbtTs with default values.
+		/// </summary>
+		/// <param name="id">The stream id.</param>
+		public TIsdbtTs(int id)
+		{
+			Init(id);
+		}
+
+		/// <summary>
+		/// The init.
+		/// </summary>
+		/// <param name="id">The id.</param>
+		protected void Init(int id)
+		{
+			// stream id (or network id)
+			m_iTsId = id;            // use as a counter
+
+			//Broadcast type (TV)
+			m_eBcType = tIsdbtBroadcastType.b0;	// TV
+
+			m_bPartial = false;        // full TS
+			m_bEmergency = false;      // normal operation
+
+			// 8304 - 128 = 8176.
+			m_iIipPid = 8304 - 128;
+
+			//initialize
+			TMCC = false;
+			m_eGuardItv = tGuardItv._32;
+			m_eModeSpecial = tIsdbtMode.mode1;
+			m_eLayerSpecial = default(tIsdbtLayer);
+
+			//Zunaechst Source als Datei
+			m_Source = new TTsInFile("", 0, false);
+
+			//erstellt Layer A, B und C
+			m_Layers = new TLayerParams[3];
+
+			// Order must match the indices used elsewhere: A at 0, B at 1, C at 2.
+			m_Layers[0] = new TLayerParams(tIsdbtLayer._A); // layer A
+			m_Layers[1] = new TLayerParams(tIsdbtLayer._B); // layer B
+			m_Layers[2] = new TLayerParams(tIsdbtLayer._C); // layer C
+		}
+		//Methode um Default wert zu setzen
+
+		public void SetDefault(int id)
+		{
+			Init(id);
+		}
+
+		/// <summary>
+		/// Total segments over the three layers, e.g. 1 + 12 + 0 = 13.
+		/// </summary>
+		public int GetNumSegments()
+		{
+			int[] seg = new int[3];
+			seg[0] = m_Layers[0].NumSegments;
+			seg[1] = m_Layers[1].NumSegments;
+			seg[2] = m_Layers[2].NumSegments;
+			return seg[0] + seg[1] + seg[2];
+		}
+
+		//assignment operator
+		public TIsdbtTs op_Assign(TIsdbtTs isdbTs)
+		{
+			//selbstzuweisung vermeiden
+			if (this == isdbTs)
+			{
+				return this;
+			}
+
+			//object vars kopieren
+			m_iTsId = isdbTs.m_iTsId;
+			m_eBcType = isdbTs.m_eBcType;
+			m_bPartial = isdbTs.m_bPartial;
+			m_bEmergency = isdbTs.m_bEmergency;
+			m_iIipPid = isdbTs.m_iIipPid;
+			TMCC = isdbTs.TMCC;
+			m_eGuardItv = isdbTs.m_eGuardItv;
+			m_eModeSpecial = isdbTs.m_eModeSpecial;
+			m_eLayerSpecial = isdbTs.m_eLayerSpecial;
+			// The source and the three layer objects are taken over by reference, so both streams
+			// share them; a change to a layer shows in both.
+			m_Source = isdbTs.m_Source;
+
+			//Arrays kopieren
+			m_Layers[0] = isdbTs.m_Layers[0];
+			m_Layers[1] = isdbTs.m_Layers[1];
+			m_Layers[2] = isdbTs.m_Layers[2];
+
+			return this;
+		}
+	}
+}
