@@ -26,6 +26,10 @@ namespace TmmConfig
 			{
 				return m_eBandwidth;
 			}
+			set
+			{
+				this.m_eBandwidth = value;
+			}
 		}
 
 		public tGuardItv GuardItv
@@ -34,6 +38,10 @@ namespace TmmConfig
 			{
 				return m_eGuardItv;
 			}
+			set
+			{
+				this.m_eGuardItv = value;
+			}
 		}
 
 		public tIsdbtMode Mode
@@ -41,6 +49,10 @@ namespace TmmConfig
 			get
 			{
 				return m_eIsdbtMode;
+			}
+			set
+			{
+				this.m_eIsdbtMode = value;
 			}
 		}
 
@@ -166,7 +178,7 @@ namespace TmmConfig
 			m_eGuardItv = tGuardItv._32;
 
 			//ISDB-Tmm
-			m_eIsdbtMode = tIsdbtMode.mode1;
+			m_eIsdbtMode = tIsdbtMode.e1;
 
 			//Subchannel
 			m_iSubChannel = 22;
@@ -206,6 +218,21 @@ namespace TmmConfig
 				ts.Mode = m_eIsdbtMode;
 				m_Tss.Add(ts);
 			}
+		}
+
+		public ModulationParametersIsdbTmm ToXmlParams()
+		{
+			ModulationParametersIsdbTmm extParams = new ModulationParametersIsdbTmm();
+			extParams.General.bandwidth = m_eBandwidth;
+			extParams.General.guard_interval = m_eGuardItv;
+			extParams.General.mode = m_eIsdbtMode;
+			extParams.General.sub_channel = m_iSubChannel;
+
+			for (int i = 0; i < m_Tss.Count; i++)
+			{
+				extParams.Ts.Add(((TIsdbtTs)m_Tss[i]).ToXmlParams());
+			}
+			return extParams;
 		}
 	}
 }

@@ -3,6 +3,17 @@ using System;
 namespace TmmConfig
 {
     /// <summary>
+    /// Information of one layer of a Transport Stream.
+    /// </summary>
+    public struct TIsdbTmmLayerInfo
+    {
+        /// <summary>
+        /// Bit rate in bits per sec; negative when unknown.
+        /// </summary>
+        public int Bitrate;
+    }
+
+    /// <summary>
     /// Object class for passing Transport Stream information.
     /// </summary>
     public class TIsdbTmmTsInfo

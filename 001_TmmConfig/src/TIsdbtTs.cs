@@ -43,6 +43,10 @@ namespace TmmConfig
 			{
 				return m_eBcType;
 			}
+			set
+			{
+				this.m_eBcType = value;
+			}
 		}
 
 		public bool Partial
@@ -105,6 +109,10 @@ namespace TmmConfig
 			{
 				return m_eGuardItv;
 			}
+			set
+			{
+				this.m_eGuardItv = value;
+			}
 		}
 
 		public tIsdbtMode Mode
@@ -112,6 +120,10 @@ namespace TmmConfig
 			get
 			{
 				return m_eModeSpecial;
+			}
+			set
+			{
+				this.m_eModeSpecial = value;
 			}
 		}
 
@@ -197,7 +209,7 @@ namespace TmmConfig
 				return false;
 			}
 
-			if (m_Source != config.m_Source)
+			if (!m_Source.Equals(config.m_Source))
 			{
 				return false;
 			}
@@ -263,7 +275,7 @@ namespace TmmConfig
 			//initialize
 			TMCC = false;
 			m_eGuardItv = tGuardItv._32;
-			m_eModeSpecial = tIsdbtMode.mode1;
+			m_eModeSpecial = tIsdbtMode.e1;
 			m_eLayerSpecial = default(tIsdbtLayer);
 
 			//Zunaechst Source als Datei
@@ -273,9 +285,9 @@ namespace TmmConfig
 			m_Layers = new TLayerParams[3];
 
 			// Order must match the indices used elsewhere: A at 0, B at 1, C at 2.
-			m_Layers[0] = new TLayerParams(tIsdbtLayer._A); // layer A
-			m_Layers[1] = new TLayerParams(tIsdbtLayer._B); // layer B
-			m_Layers[2] = new TLayerParams(tIsdbtLayer._C); // layer C
+			m_Layers[0] = new TLayerParams(tIsdbtLayer.eA); // layer A
+			m_Layers[1] = new TLayerParams(tIsdbtLayer.eB); // layer B
+			m_Layers[2] = new TLayerParams(tIsdbtLayer.eC); // layer C
 		}
 		//Methode um Default wert zu setzen
 
@@ -325,6 +337,53 @@ namespace TmmConfig
 			m_Layers[2] = isdbTs.m_Layers[2];
 
 			return this;
+		}
+
+		/// <summary>
+		/// Guard interval and mode are not read here: TIsdbTmmParams sets them from its own. New
+		/// layer objects are made, so layers shared through op_Assign are not changed.
+		/// </summary>
+		public void FromXmlParams(ModulationParametersIsdbTmmTS extTs)
+		{
+			m_iTsId = extTs.id;
+			m_eBcType = extTs.broadcast_type;
+			m_bPartial = extTs.partial;
+			m_bEmergency = extTs.emergency;
+			m_iIipPid = extTs.iip_pid;
+			TMCC = extTs.use_tmcc;
+			m_eLayerSpecial = extTs.layer_other;
+			m_Source = new TTsInFile(extTs.in_file ?? "", extTs.ts_rate, extTs.has_tmcc);
+
+			// Layers are taken in XML order: A, B, C.
+			for (int i = 0; i < m_Layers.Length && i < extTs.Layer.Count; i++)
+			{
+				m_Layers[i] = new TLayerParams(extTs.Layer[i].layer);
+				m_Layers[i].FromXmlParams(extTs.Layer[i]);
+			}
+		}
+
+		public ModulationParametersIsdbTmmTS ToXmlParams()
+		{
+			ModulationParametersIsdbTmmTS extTs = new ModulationParametersIsdbTmmTS();
+			extTs.id = m_iTsId;
+			extTs.broadcast_type = m_eBcType;
+			extTs.partial = m_bPartial;
+			extTs.emergency = m_bEmergency;
+			extTs.iip_pid = m_iIipPid;
+			extTs.use_tmcc = TMCC;
+			extTs.layer_other = m_eLayerSpecial;
+			// An empty file name is left out, and FromXmlParams reads it back as "".
+			TTsInFile inFile = m_Source as TTsInFile;
+			if (inFile != null && inFile.TsFile != "")
+				extTs.in_file = inFile.TsFile;
+			extTs.ts_rate = m_Source.TsRate;
+			extTs.has_tmcc = m_Source.HasTmcc;
+
+			for (int i = 0; i < m_Layers.Length; i++)
+			{
+				extTs.Layer.Add(m_Layers[i].ToXmlParams());
+			}
+			return extTs;
 		}
 	}
 }

@@ -8,8 +8,8 @@ namespace TmmConfig
 {
 
 	/// <summary>
-	/// Settings of one hierarchical layer and its PIDs. Layer, modulation, code rate and time
-	/// interleaving have no setters here and change only through Init, op_Assign or FromXmlParams.
+	/// Settings of one hierarchical layer and its PIDs. The layer has no setter here and changes
+	/// only through Init, op_Assign or FromXmlParams.
 	/// </summary>
 	public class TLayerParams
 	{
@@ -49,6 +49,10 @@ namespace TmmConfig
 			{
 				return m_eModulation;
 			}
+			set
+			{
+				this.m_eModulation = value;
+			}
 		}
 
 
@@ -58,6 +62,10 @@ namespace TmmConfig
 			{
 				return m_eCodeRate;
 			}
+			set
+			{
+				this.m_eCodeRate = value;
+			}
 		}
 
 		public tIsdbtTimeInterleaving TimeInterleaving
@@ -65,6 +73,10 @@ namespace TmmConfig
 			get
 			{
 				return m_eTimeInterleaving;
+			}
+			set
+			{
+				this.m_eTimeInterleaving = value;
 			}
 		}
 
@@ -146,7 +158,7 @@ namespace TmmConfig
 			this.m_eCodeRate = tIsdbtCodeRate.code_rate_3_4;
 
 			// time interleaving
-			this.m_eTimeInterleaving = tIsdbtTimeInterleaving.isdbt_ti_Zero;
+			this.m_eTimeInterleaving = tIsdbtTimeInterleaving.eI0;
 
 			//Liste der PIDs
 			this.m_PidList = new List<int>();
