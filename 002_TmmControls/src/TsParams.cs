@@ -589,7 +589,8 @@ public class TsParams : TciBaseTlvControl
                             this.TsParamsChanged(this, EventArgs.Empty);
                     }
                 }
-                else if (node.GetType() == typeof(TciTsNode))
+                else if (node.GetType() == typeof(TciTsNode) &&
+                         this.treeListView1.Nodes.Count < MaxNumTss)
                 {
                     // This idx is not used. The new TS is appended at the end, the same as with no
                     // node selected.

@@ -187,6 +187,7 @@ namespace TmmControls
             //
             // fileTextBox
             //
+            this.fileTextBox.Name = "fileTextBox";
             this.fileTextBox.Location = new System.Drawing.Point(108, 12);
             this.fileTextBox.Size = new System.Drawing.Size(430, 20);
             this.fileTextBox.Leave += new EventHandler(this.OnFileLeave);
@@ -206,6 +207,7 @@ namespace TmmControls
             //
             // rateUpDown
             //
+            this.rateUpDown.Name = "rateUpDown";
             this.rateUpDown.Location = new System.Drawing.Point(108, 42);
             this.rateUpDown.Size = new System.Drawing.Size(130, 20);
             this.rateUpDown.Maximum = int.MaxValue;
@@ -214,18 +216,21 @@ namespace TmmControls
             //
             // hasTmccCheckBox
             //
+            this.hasTmccCheckBox.Name = "hasTmccCheckBox";
             this.hasTmccCheckBox.Location = new System.Drawing.Point(260, 42);
             this.hasTmccCheckBox.Size = new System.Drawing.Size(100, 22);
             this.hasTmccCheckBox.Text = "Has TMCC";
             //
             // useTmccCheckBox
             //
+            this.useTmccCheckBox.Name = "useTmccCheckBox";
             this.useTmccCheckBox.Location = new System.Drawing.Point(370, 42);
             this.useTmccCheckBox.Size = new System.Drawing.Size(100, 22);
             this.useTmccCheckBox.Text = "Use TMCC";
             //
             // layerSelection
             //
+            this.layerSelection.Name = "layerSelection";
             this.layerSelection.Location = new System.Drawing.Point(12, 75);
             this.layerSelection.Size = new System.Drawing.Size(526, 340);
             //

@@ -53,11 +53,6 @@ namespace TmmXpress
             ShowConfig();
         }
 
-        public TModParams ModParams
-        {
-            get { return m_ModParams; }
-        }
-
         private void SetDefaults()
         {
             m_ModParams = new TModParams();
@@ -329,6 +324,7 @@ namespace TmmXpress
             this.modeLabel.Location = new System.Drawing.Point(12, 10);
             this.modeLabel.Size = new System.Drawing.Size(45, 20);
             this.modeLabel.Text = "Mode:";
+            this.modeComboBox.Name = "modeComboBox";
             this.modeComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
             this.modeComboBox.Items.AddRange(new object[] { "Mode 1", "Mode 2", "Mode 3" });
             this.modeComboBox.Location = new System.Drawing.Point(60, 7);
@@ -337,6 +333,7 @@ namespace TmmXpress
             this.guardLabel.Location = new System.Drawing.Point(170, 10);
             this.guardLabel.Size = new System.Drawing.Size(90, 20);
             this.guardLabel.Text = "Guard interval:";
+            this.guardComboBox.Name = "guardComboBox";
             this.guardComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
             this.guardComboBox.Items.AddRange(new object[] { "1/4", "1/8", "1/16", "1/32" });
             this.guardComboBox.Location = new System.Drawing.Point(262, 7);
@@ -370,6 +367,7 @@ namespace TmmXpress
             //
             // tsParams
             //
+            this.tsParams.Name = "tsParams";
             this.tsParams.Dock = DockStyle.Fill;
             this.tsParams.TsParamsChanged += new EventHandler(this.OnTsParamsChanged);
             //
