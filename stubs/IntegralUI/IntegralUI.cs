@@ -284,15 +284,22 @@ namespace LidorSystems.IntegralUI.Lists
         protected override void OnRemoved(object item)
         {
             TreeListViewNode node = (TreeListViewNode)item;
+            TreeListView.TreeListViewControl list = List;
             if (node.m_Collection == this)
                 node.m_Collection = null;
+            if (list != null)
+                list.Removed();
         }
 
         protected override void OnChanged()
         {
-            TreeListView.TreeListViewControl list = OwnerList ?? (OwnerNode != null ? OwnerNode.TreeListView : null);
-            if (list != null)
-                list.Changed();
+            if (List != null)
+                List.Changed();
+        }
+
+        private TreeListView.TreeListViewControl List
+        {
+            get { return OwnerList ?? (OwnerNode != null ? OwnerNode.TreeListView : null); }
         }
     }
 
@@ -519,6 +526,15 @@ namespace LidorSystems.IntegralUI.Lists.TreeListView
         {
             if (!UpdateSuspended)
                 UpdateLayout();
+        }
+
+        /// <summary>
+        /// A selected row that has left the list is no longer selected.
+        /// </summary>
+        internal void Removed()
+        {
+            if (m_SelectedNode != null && m_SelectedNode.TreeListView != this)
+                SelectedNode = null;
         }
 
         internal void ScrollIntoView(TreeListViewNode node)

@@ -88,6 +88,26 @@ namespace TmmXpress.Tests
         }
 
         [Fact]
+        public void MoveDownButtonReordersTssAndTheirTuning()
+        {
+            using (MainForm window = new MainForm(Example))
+            {
+                TsParams table = (TsParams)window.Controls.Find("tsParams", true)[0];
+                TreeListViewControl list = Ui.List(table);
+                Button moveDown = (Button)window.Controls.Find("MovedownButton", true)[0];
+                window.Show();
+                Ui.Click(list, list.Nodes[0], 1);
+                Assert.True(moveDown.Enabled);
+
+                moveDown.PerformClick();
+
+                Assert.Equal(1, ((TIsdbtTs)table.GetTsConfig()[0]).GetNumSegments());
+                Assert.Equal("211.000 MHz\n(Sc=2)", list.Nodes[0].SubItems[5].Text);
+                Assert.False(moveDown.Enabled);
+            }
+        }
+
+        [Fact]
         public void ModeChoiceRelabelsTimeInterleaving()
         {
             using (MainForm window = new MainForm(Example))

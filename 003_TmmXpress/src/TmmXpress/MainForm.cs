@@ -361,6 +361,7 @@ namespace TmmXpress
             this.sortButton.Click += (sender, e) => OnTsButton(this.tsParams.SortItems);
             for (int i = 0; i < this.buttonPanel.Controls.Count; i++)
             {
+                this.buttonPanel.Controls[i].Name = this.buttonPanel.Controls[i].Text.Replace(" ", "") + "Button";
                 this.buttonPanel.Controls[i].Location = new System.Drawing.Point(10, 10 + 30 * i);
                 this.buttonPanel.Controls[i].Size = new System.Drawing.Size(80, 23);
             }
