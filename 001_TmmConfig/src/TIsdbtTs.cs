@@ -5,8 +5,8 @@ using XsIsdbTmm;
 namespace TmmConfig
 {
 	/// <summary>
-	/// One transport stream with exactly three layers, A, B and C, at indices 0, 1 and 2.
-	/// GetNumSegments and op_Assign index them directly.
+	/// One transport stream, made with three layers, A, B and C, at indices 0, 1 and 2.
+	/// GetNumSegments indexes them directly.
 	/// </summary>
 	public class TIsdbtTs
 	{
@@ -240,8 +240,6 @@ namespace TmmConfig
 		/// <param name="isdbTs">Parameters.</param>
 		public TIsdbtTs(TIsdbtTs isdbTs)
 		{
-			// op_Assign writes into existing slots, so the array has to exist before it is called.
-			m_Layers = new TLayerParams[3];
 			op_Assign(isdbTs);
 		}
 
@@ -327,14 +325,12 @@ namespace TmmConfig
 			m_eGuardItv = isdbTs.m_eGuardItv;
 			m_eModeSpecial = isdbTs.m_eModeSpecial;
 			m_eLayerSpecial = isdbTs.m_eLayerSpecial;
-			// The source and the three layer objects are taken over by reference, so both streams
+			// The source and the layer objects are taken over by reference, so both streams
 			// share them; a change to a layer shows in both.
 			m_Source = isdbTs.m_Source;
 
 			//Arrays kopieren
-			m_Layers[0] = isdbTs.m_Layers[0];
-			m_Layers[1] = isdbTs.m_Layers[1];
-			m_Layers[2] = isdbTs.m_Layers[2];
+			m_Layers = (TLayerParams[])isdbTs.m_Layers.Clone();
 
 			return this;
 		}

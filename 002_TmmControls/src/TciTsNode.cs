@@ -413,9 +413,8 @@ namespace TmmControls
                         {
                             IsdbtTsParams.Source = NewPlp.Source;
                             IsdbtTsParams.UseTmcc = false;
-                            IsdbtTsParams.Layers[0].Pids = NewPlp.Layers[0].Pids;
-                            IsdbtTsParams.Layers[1].Pids = NewPlp.Layers[1].Pids;
-                            IsdbtTsParams.Layers[2].Pids = NewPlp.Layers[2].Pids;
+                            for (int i = 0; i < IsdbtTsParams.Layers.Length; i++)
+                                IsdbtTsParams.Layers[i].Pids = NewPlp.Layers[i].Pids;
                         }
 
                         TsSourceDlg.Dispose();

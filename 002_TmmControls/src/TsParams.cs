@@ -603,7 +603,8 @@ public class TsParams : TciBaseTlvControl
                     if (this.TsParamsChanged != null)
                         this.TsParamsChanged(this, EventArgs.Empty);
                 }
-                else if (node.GetType() == typeof(TciLayerCollectionNode))
+                // A TS holds at most three layers (A, B, C), as SetLayerConfigs takes no more.
+                else if (node.GetType() == typeof(TciLayerCollectionNode) && node.Nodes.Count < 3)
                 {
                     TciConfigNode layerNode = ((TciLayerCollectionNode) node).AddLayer(-1);
                     this.treeListView1.OpenSubItem(layerNode.SubItems[0], false);
@@ -611,7 +612,7 @@ public class TsParams : TciBaseTlvControl
                     if (this.TsParamsChanged != null)
                         this.TsParamsChanged(this, EventArgs.Empty);
                 }
-                else if (node.GetType() == typeof(TciLayerNode))
+                else if (node.GetType() == typeof(TciLayerNode) && node.Parent.Nodes.Count < 3)
                 {
                     TciLayerCollectionNode tmp = 
                         (TciLayerCollectionNode) node.Parent;

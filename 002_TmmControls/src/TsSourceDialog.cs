@@ -39,7 +39,7 @@ namespace TmmControls
 
         /// <summary>
         /// Keeps a copy of the TS, with layers of its own, and lists its file's PIDs and those
-        /// that its layers hold.
+        /// that its layers hold, each layer's in the column of its letter.
         /// </summary>
         public void SetTsParams(TIsdbtTs ts)
         {
@@ -49,12 +49,14 @@ namespace TmmControls
             hasTmccCheckBox.Checked = ts.Source.HasTmcc;
             useTmccCheckBox.Checked = ts.UseTmcc;
             m_Ts = new TIsdbtTs(ts);
+            List<int>[] pids = { new List<int>(), new List<int>(), new List<int>() };
             for (int i = 0; i < m_Ts.Layers.Length; i++)
             {
                 m_Ts.Layers[i] = new TLayerParams(ts.Layers[i].Layer);
                 m_Ts.Layers[i].op_Assign(ts.Layers[i]);
+                pids[(int)ts.Layers[i].Layer].AddRange(ts.Layers[i].Pids);
             }
-            FillList(new List<int>[] { m_Ts.Layers[0].Pids, m_Ts.Layers[1].Pids, m_Ts.Layers[2].Pids });
+            FillList(pids);
         }
 
         /// <summary>
@@ -66,7 +68,7 @@ namespace TmmControls
             m_Ts.Source = new TTsInFile(fileTextBox.Text, (int)rateUpDown.Value, hasTmccCheckBox.Checked);
             m_Ts.UseTmcc = useTmccCheckBox.Checked;
             for (int i = 0; i < m_Ts.Layers.Length; i++)
-                m_Ts.Layers[i].Pids = pids[i];
+                m_Ts.Layers[i].Pids = pids[(int)m_Ts.Layers[i].Layer];
             return m_Ts;
         }
 

@@ -118,6 +118,42 @@ namespace TmmXpress.Tests
         }
 
         [Fact]
+        public void TsWithALayerRemovedGoesThroughTheSourceDialogAndBack()
+        {
+            ArrayList tss = TwoTss();
+            ((TIsdbtTs)tss[0]).Layers[2].Pids.Add(999);
+            TreeListViewControl list;
+            TsParams table = NewTable(tss, out list);
+            TciLayerCollectionNode layers0 = ((TciTsNode)list.Nodes[0]).LayersNode;
+            Ui.Click(list, layers0.Nodes[1], 1);
+            Ui.Key(list, Keys.Delete);
+            Ui.Click(list, layers0.Nodes[0], 1);
+            ((NumericUpDown)layers0.Nodes[0].SubItems[1].Control).Value = 2;
+
+            TIsdbtTs back;
+            using (TsSourceDialog dialog = new TsSourceDialog("Source Selection"))
+            {
+                dialog.SetTsParams((TIsdbtTs)table.GetTsConfig()[0]);
+                List<LayerSelInfo> rows = ((LayerSelection)dialog.Controls.Find("layerSelection", false)[0]).GetLayerSelection();
+                LayerSelInfo pid999 = rows.Find(row => row.Pid == 999);
+                Assert.True(pid999.C && !pid999.B);
+                back = dialog.GetTsParams();
+            }
+            Assert.Equal(new[] { tIsdbtLayer.eA, tIsdbtLayer.eC }, Array.ConvertAll(back.Layers, layer => layer.Layer));
+            Assert.Equal(new[] { 999 }, back.Layers[1].Pids);
+
+            table.SetTsConfig(new ArrayList { back, tss[1] });
+            TIsdbtTs ts0 = (TIsdbtTs)table.GetTsConfig()[0];
+            Assert.Equal(2, ts0.Layers.Length);
+            Assert.Equal(2, ts0.Layers[0].NumSegments);
+
+            TciLayerCollectionNode layers1 = ((TciTsNode)list.Nodes[1]).LayersNode;
+            Ui.Click(list, layers1.Nodes[0], 1);
+            Ui.Key(list, Keys.Insert);
+            Assert.Equal(3, layers1.Nodes.Count);
+        }
+
+        [Fact]
         public void PartialFlipsOnClickUnlessTmccIsUsed()
         {
             ArrayList tss = TwoTss();

@@ -62,10 +62,10 @@ namespace TmmXpress
         }
 
         /// <summary>
-        /// Reads the file; one that can't be read shows an error and leaves the configuration as
-        /// it was.
+        /// Reads the file; one that can't be read shows an error, leaves the configuration as it
+        /// was and gives false.
         /// </summary>
-        private void OpenFile(string fileName)
+        private bool OpenFile(string fileName)
         {
             try
             {
@@ -79,12 +79,14 @@ namespace TmmXpress
                 }
                 m_ModParams = modParams;
                 m_FileName = fileName;
+                return true;
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException ||
                                        ex is InvalidOperationException || ex is ArgumentException)
             {
                 MessageBox.Show(this, "Can't read " + fileName + ":\n" + (ex.InnerException ?? ex).Message, "Error",
                                 MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
             }
         }
 
@@ -227,11 +229,8 @@ namespace TmmXpress
             using (OpenFileDialog dialog = new OpenFileDialog())
             {
                 dialog.Filter = "XML files (*.xml)|*.xml|All files (*.*)|*.*";
-                if (dialog.ShowDialog(this) == DialogResult.OK)
-                {
-                    OpenFile(dialog.FileName);
+                if (dialog.ShowDialog(this) == DialogResult.OK && OpenFile(dialog.FileName))
                     ShowConfig();
-                }
             }
         }
 
