@@ -119,6 +119,10 @@ namespace TmmXpress.Tests
                 ((ComboBox)window.Controls.Find("modeComboBox", true)[0]).SelectedIndex = 2;
 
                 Assert.Equal("I = 2", layerA.SubItems[4].Text);
+                window.Show();
+                ((Button)window.Controls.Find("InsertButton", true)[0]).PerformClick();
+                TciLayerNode added = (TciLayerNode)((TciTsNode)list.Nodes[2]).LayersNode.Nodes[0];
+                Assert.Equal("I = 1", ((ComboBox)added.SubItems[4].Control).Items[1]);
             }
         }
 

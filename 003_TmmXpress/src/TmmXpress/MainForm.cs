@@ -180,6 +180,8 @@ namespace TmmXpress
         private void OnTsParamsChanged(object sender, EventArgs e)
         {
             m_ModParams.IsdbTmmParams.Tss = tsParams.GetTsConfig();
+            // Rows made since the mode was chosen get its time interleaving labels too.
+            tsParams.SetMode(m_ModParams.IsdbTmmParams.Mode);
             UpdateTuningInfo();
         }
 
