@@ -104,7 +104,7 @@ namespace TmmControls
     /// </summary>
     public class TciSubItemUpDownNum : TreeListViewSubItem
     {
-        private readonly NumericUpDown m_Editor = new NumericUpDown();
+        private readonly NumericUpDown m_Editor = new NumberBox();
         private readonly DecToTextHandler m_DecToText;
         private readonly TextToDecHandler m_TextToDec;
         private decimal m_Number;
@@ -161,6 +161,19 @@ namespace TmmControls
             if (ValueChanged != null)
                 ValueChanged(this, args);
             Number = args.Accepted ? m_Editor.Value : m_Number;
+        }
+
+        /// <summary>
+        /// A number box that takes what was typed when it is left, as Return makes it do, before
+        /// the list hides it.
+        /// </summary>
+        private class NumberBox : NumericUpDown
+        {
+            protected override void OnLeave(EventArgs e)
+            {
+                ValidateEditText();
+                base.OnLeave(e);
+            }
         }
     }
 

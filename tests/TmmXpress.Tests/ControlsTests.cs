@@ -218,6 +218,27 @@ namespace TmmXpress.Tests
         }
 
         [Fact]
+        public void NumberTypedIntoACellIsKeptWhenTheTableTakesTheFocus()
+        {
+            TreeListViewControl list;
+            TsParams table = NewTable(TwoTss(), out list);
+            TciLayerNode layer = (TciLayerNode)((TciTsNode)list.Nodes[0]).LayersNode.Nodes[2];
+            using (Form form = new Form())
+            {
+                form.Controls.Add(table);
+                form.Show();
+                Ui.Click(list, layer, 1);
+                layer.SubItems[1].Control.Text = "4";
+
+                list.Focus();
+
+                Assert.False(layer.SubItems[1].Control.Visible);
+                Assert.Equal("4", layer.SubItems[1].Text);
+                Assert.Equal(4, ((TIsdbtTs)table.GetTsConfig()[0]).Layers[2].NumSegments);
+            }
+        }
+
+        [Fact]
         public void SetModeRelabelsTimeInterleaving()
         {
             TreeListViewControl list;
