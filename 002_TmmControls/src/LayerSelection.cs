@@ -725,8 +725,8 @@ namespace TmmControls
         {
             int curIndex = treeListView1.Nodes.IndexOf(node);
 
-            // A node not in the list gives -1, which passes this test. The last node does nothing.
-            if (curIndex < treeListView1.Nodes.Count - 1)
+            // A node not in the list (-1) and the last node do nothing.
+            if (curIndex >= 0 && curIndex < treeListView1.Nodes.Count - 1)
             {
                 treeListView1.SuspendUpdate();
                 {

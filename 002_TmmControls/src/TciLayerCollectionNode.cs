@@ -184,7 +184,7 @@ namespace TmmControls
 
             // The info entries are matched to rows by position, so there must be no more entries
             // than rows.
-            if (cnt > 3)
+            if (cnt > Nodes.Count)
             {
                 throw new ApplicationException("Config contains too many Layers");
             }

@@ -417,14 +417,13 @@ namespace TmmControls
                                 IsdbtTsParams.Layers[i].Pids = NewPlp.Layers[i].Pids;
                         }
 
-                        TsSourceDlg.Dispose();
+                        // Pass all data to the controls.
+
+                        SetTsParams(IsdbtTsParams);
+                        TsParamsChanged?.Invoke(this, EventArgs.Empty);
                     }
 
-                    // Pass all data to the controls.
-
-                    SetTsParams(IsdbtTsParams);
-                    TsParamsChanged?.Invoke(this, EventArgs.Empty);
-
+                    TsSourceDlg.Dispose();
                     break;
             }
         }

@@ -867,6 +867,9 @@ public class TsParams : TciBaseTlvControl
 
                 node1.Checked = b1;
                 node2.Checked = b2;
+                // The TsIds follow the new positions, as after AddTs and RemoveTs.
+                ((TciTsNode) node1).TsId = n-1;
+                ((TciTsNode) node2).TsId = n;
 
                 // Focus is set before ResumeUpdate and the moved node is selected again
                 // afterwards, so it stays highlighted and scrolled into view.
@@ -933,6 +936,8 @@ public class TsParams : TciBaseTlvControl
 
                 node1.Checked = b1;
                 node2.Checked = b2;
+                ((TciTsNode) node1).TsId = n;
+                ((TciTsNode) node2).TsId = n+1;
 
                 this.treeListView1.Focus();
                 this.treeListView1.ResumeUpdate();

@@ -276,6 +276,10 @@ namespace TmmXpress.Tests
             Assert.Equal("n.a.", layers.Nodes[1].SubItems[5].Text);
             table.SetTuningInfo(new[] { new TIsdbTmmTsInfo() });
             Assert.Equal("n.a.", list.Nodes[0].SubItems[5].Text);
+
+            Ui.Click(list, layers.Nodes[2], 1);
+            Ui.Key(list, Keys.Delete);
+            Assert.Throws<ApplicationException>(() => table.SetTuningInfo(new[] { new TIsdbTmmTsInfo() }));
         }
 
         [Fact]
@@ -329,6 +333,10 @@ namespace TmmXpress.Tests
             Assert.Equal("pid 257", back[2].SvcCompName);
             Assert.False(list.Nodes[0].SubItems[3].CheckBoxVisible);
             Assert.Equal(1, changes);
+
+            list.SelectedNode = null;
+            selection.MoveDownItem();
+            Assert.Equal("pid 257", selection.GetLayerSelection()[2].SvcCompName);
         }
 
         static byte[] Packet(int pid, bool start, params byte[] section)
