@@ -103,9 +103,9 @@ namespace TmmConfig
         /// </summary>
         public TChModPathParams()
         {
-            // Type starts as the enum member with value 0 and attenuation at 20 dB; delay, phase
-            // and speed start at zero.
-            m_Type = 0;
+            // Type starts as a constant delay and attenuation at 20 dB; delay, phase and speed
+            // start at zero.
+            m_Type = tCmType.constant_delay;
             m_dAttenDb = 20.0;
             m_dDelayUs = 0.0;
             m_dPhaseDeg = 0.0;

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Collections;
 
 namespace TmmConfig
@@ -21,12 +20,10 @@ namespace TmmConfig
 		//Public methods
 		public bool Enabled
 		{
-			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
 				return m_bEnabled;
 			}
-			[param: MarshalAs(UnmanagedType.U1)]
 			set
 			{
 				this.m_bEnabled = value;
@@ -49,12 +46,10 @@ namespace TmmConfig
 
 		public bool SnrDbEnabled
 		{
-			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
 				return m_bSnrEnabled;
 			}
-			[param: MarshalAs(UnmanagedType.U1)]
 			set
 			{
 				this.m_bSnrEnabled = value;
@@ -64,12 +59,10 @@ namespace TmmConfig
 
 		public bool PathsEnabled
 		{
-			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
 				return m_bPathsEnabled;
 			}
-			[param: MarshalAs(UnmanagedType.U1)]
 			set
 			{
 				this.m_bPathsEnabled = value;
@@ -89,7 +82,6 @@ namespace TmmConfig
 
 		//public methods
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Equals(TChanModParams config)
 		{
 			//boolsche werte vergleichen

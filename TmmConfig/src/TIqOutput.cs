@@ -41,7 +41,7 @@ namespace TmmConfig
         /// <summary>
         /// Output port number of target I/Q board.
         /// </summary>
-        private int m_lOutpPort;
+        private int m_nOutpPort;
 
         /// <summary>
         /// RF channel number.
@@ -113,8 +113,8 @@ namespace TmmConfig
         /// </summary>
         public int OutpPort
         {
-            set { m_lOutpPort = value; }
-            get { return m_lOutpPort; }
+            set { m_nOutpPort = value; }
+            get { return m_nOutpPort; }
         }
 
         /// <summary>
@@ -143,16 +143,15 @@ namespace TmmConfig
         /// <returns>TRUE if comparison succeeded.</returns>
         public bool Equals(TIqOutput config)
         {
-            // The cast changes nothing and != on strings compares contents, but null and the empty
-            // string still count as different.
-            string ot = (string)config.m_sBasename;
-            if (m_sBasename != ot) { return false; }
+            // != on strings compares contents, but null and the empty string still count as
+            // different.
+            if (m_sBasename != config.m_sBasename) { return false; }
             if (m_bAppendFiles != config.m_bAppendFiles) { return false; }
             if (m_nNumFrames != config.m_nNumFrames) { return false; }
             if (m_IqFormat != config.m_IqFormat) { return false; }
             if (m_dGain != config.m_dGain) { return false; }
             if (m_lOutpSerial != config.m_lOutpSerial) { return false; }
-            if (m_lOutpPort != config.m_lOutpPort) { return false; }
+            if (m_nOutpPort != config.m_nOutpPort) { return false; }
             if (m_dOutpRfChannel != config.m_dOutpRfChannel) { return false; }
             if (m_dOutpRfLevel != config.m_dOutpRfLevel) { return false; }
             return true;
@@ -173,7 +172,7 @@ namespace TmmConfig
             m_IqFormat = tIqFormat.sax;
             m_dGain = 5000.0;
             m_lOutpSerial = -1;
-            m_lOutpPort = -1;
+            m_nOutpPort = -1;
             m_dOutpRfChannel = 214.714285;
             m_dOutpRfLevel = -27.0;
         }
@@ -197,7 +196,7 @@ namespace TmmConfig
             m_IqFormat = iqOut.m_IqFormat;
             m_dGain = iqOut.m_dGain;
             m_lOutpSerial = iqOut.m_lOutpSerial;
-            m_lOutpPort = iqOut.m_lOutpPort;
+            m_nOutpPort = iqOut.m_nOutpPort;
             m_dOutpRfChannel = iqOut.m_dOutpRfChannel;
             m_dOutpRfLevel = iqOut.m_dOutpRfLevel;
             return this;
@@ -221,7 +220,7 @@ namespace TmmConfig
                 m_nNumFrames = extIqOut.num_frames;
             m_dGain = extIqOut.gain;
             m_lOutpSerial = extIqOut.outp_serial;
-            m_lOutpPort = extIqOut.outp_port;
+            m_nOutpPort = extIqOut.outp_port;
             m_dOutpRfChannel = extIqOut.outp_rf_channel;
             m_dOutpRfLevel = extIqOut.outp_rf_level;
         }
@@ -239,7 +238,7 @@ namespace TmmConfig
             extIqOut.num_frames = m_nNumFrames;
             extIqOut.gain = m_dGain;
             extIqOut.outp_serial = m_lOutpSerial;
-            extIqOut.outp_port = m_lOutpPort;
+            extIqOut.outp_port = m_nOutpPort;
             extIqOut.outp_rf_channel = m_dOutpRfChannel;
             extIqOut.outp_rf_level = m_dOutpRfLevel;
 

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Collections;
 using XsIsdbTmm;
 
@@ -83,35 +82,34 @@ namespace TmmConfig
 
 
 		//assignment operator
-		public TIsdbTmmParams op_Assign(TIsdbTmmParams isdbTmm0Params)
+		public TIsdbTmmParams op_Assign(TIsdbTmmParams isdbTmmParams)
 		{
 			// Without this, self-assignment would empty the stream list before reading it.
-			if (this == isdbTmm0Params)
+			if (this == isdbTmmParams)
 			{
 				return this;
 			}
 
 			//copy fields
-			m_eBandwidth = isdbTmm0Params.m_eBandwidth;
-			m_eGuardItv = isdbTmm0Params.m_eGuardItv;
-			m_eIsdbtMode = isdbTmm0Params.m_eIsdbtMode;
-			m_iSubChannel = isdbTmm0Params.m_iSubChannel;
+			m_eBandwidth = isdbTmmParams.m_eBandwidth;
+			m_eGuardItv = isdbTmmParams.m_eGuardItv;
+			m_eIsdbtMode = isdbTmmParams.m_eIsdbtMode;
+			m_iSubChannel = isdbTmmParams.m_iSubChannel;
 
 			//remove old entries from list
 			this.m_Tss = new ArrayList();
-			for (int i = 0; i < isdbTmm0Params.m_Tss.Count; i++)
+			for (int i = 0; i < isdbTmmParams.m_Tss.Count; i++)
 			{
 				// Each stream gets its own TIsdbtTs, but its layers and source stay shared through
 				// TIsdbtTs.op_Assign.
 				TIsdbtTs tstmp = new TIsdbtTs(0);
-				tstmp.op_Assign((TIsdbtTs)isdbTmm0Params.m_Tss[i]);
+				tstmp.op_Assign((TIsdbtTs)isdbTmmParams.m_Tss[i]);
 				m_Tss.Add(tstmp);
 			}
 
 			return this;
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Equals(TIsdbTmmParams config)
 		{
 			if (m_eBandwidth != config.m_eBandwidth)

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using XsIsdbTmm;
 
 namespace TmmConfig
@@ -15,10 +14,10 @@ namespace TmmConfig
 		private bool m_bPartial;
 		private bool m_bEmergency;
 		private int m_iIipPid;
-		private bool TMCC;
+		private bool m_bUseTmcc;
 		private tGuardItv m_eGuardItv;
-		private tIsdbtMode m_eModeSpecial;
-		private tIsdbtLayer m_eLayerSpecial;
+		private tIsdbtMode m_eMode;
+		private tIsdbtLayer m_eLayerOther;
 		//The TMM3x00, TMM4x00 and TMM5x00 support only three hierarchical layers A, B and C
 		private TLayerParams[] m_Layers;
 
@@ -51,12 +50,10 @@ namespace TmmConfig
 
 		public bool Partial
 		{
-			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
 				return m_bPartial;
 			}
-			[param: MarshalAs(UnmanagedType.U1)]
 			set
 			{
 				this.m_bPartial = value;
@@ -65,12 +62,10 @@ namespace TmmConfig
 
 		public bool Emergency
 		{
-			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
 				return m_bEmergency;
 			}
-			[param: MarshalAs(UnmanagedType.U1)]
 			set
 			{
 				this.m_bEmergency = value;
@@ -91,15 +86,13 @@ namespace TmmConfig
 
 		public bool UseTmcc
 		{
-			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
-				return TMCC;
+				return m_bUseTmcc;
 			}
-			[param: MarshalAs(UnmanagedType.U1)]
 			set
 			{
-				this.TMCC = value;
+				this.m_bUseTmcc = value;
 			}
 		}
 
@@ -119,11 +112,11 @@ namespace TmmConfig
 		{
 			get
 			{
-				return m_eModeSpecial;
+				return m_eMode;
 			}
 			set
 			{
-				this.m_eModeSpecial = value;
+				this.m_eMode = value;
 			}
 		}
 
@@ -131,7 +124,7 @@ namespace TmmConfig
 		{
 			get
 			{
-				return m_eLayerSpecial;
+				return m_eLayerOther;
 			}
 		}
 
@@ -161,7 +154,6 @@ namespace TmmConfig
 
 		//Public methods
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Equals(TIsdbtTs config)
 		{
 			if (m_iTsId != config.m_iTsId)
@@ -186,11 +178,11 @@ namespace TmmConfig
 			}
 
 			//special handling
-			if (TMCC != config.TMCC)
+			if (m_bUseTmcc != config.m_bUseTmcc)
 			{
 				return false;
 			}
-			else if (TMCC)
+			else if (m_bUseTmcc)
 			{
 				// Guard interval and mode only count when TMCC is used; otherwise differences in
 				// them are ignored.
@@ -198,13 +190,13 @@ namespace TmmConfig
 				{
 					return false;
 				}
-				if (m_eModeSpecial != config.m_eModeSpecial)
+				if (m_eMode != config.m_eMode)
 				{
 					return false;
 				}
 			}
 
-			if (m_eLayerSpecial != config.m_eLayerSpecial)
+			if (m_eLayerOther != config.m_eLayerOther)
 			{
 				return false;
 			}
@@ -215,16 +207,14 @@ namespace TmmConfig
 			}
 
 			//Arrays vergleichen
-			TLayerParams[] tmp = config.m_Layers;
 			// Layers are compared by index, so the order A, B, C matters.
-			int num_Layers = tmp.Length;
-			if (m_Layers.Length != num_Layers)
+			if (m_Layers.Length != config.m_Layers.Length)
 			{
 				return false;
 			}
-			for (int i = 0; i < num_Layers; i++)
+			for (int i = 0; i < m_Layers.Length; i++)
 			{
-				if (!m_Layers[i].Equals(tmp[i]))
+				if (!m_Layers[i].Equals(config.m_Layers[i]))
 				{
 					return false;
 				}
@@ -271,10 +261,10 @@ namespace TmmConfig
 			m_iIipPid = 8304 - 128;
 
 			//initialize
-			TMCC = false;
+			m_bUseTmcc = false;
 			m_eGuardItv = tGuardItv._32;
-			m_eModeSpecial = tIsdbtMode.e1;
-			m_eLayerSpecial = default(tIsdbtLayer);
+			m_eMode = tIsdbtMode.e1;
+			m_eLayerOther = default(tIsdbtLayer);
 
 			//Zunaechst Source als Datei
 			m_Source = new TTsInFile("", 0, false);
@@ -299,11 +289,7 @@ namespace TmmConfig
 		/// </summary>
 		public int GetNumSegments()
 		{
-			int[] seg = new int[3];
-			seg[0] = m_Layers[0].NumSegments;
-			seg[1] = m_Layers[1].NumSegments;
-			seg[2] = m_Layers[2].NumSegments;
-			return seg[0] + seg[1] + seg[2];
+			return m_Layers[0].NumSegments + m_Layers[1].NumSegments + m_Layers[2].NumSegments;
 		}
 
 		//assignment operator
@@ -321,10 +307,10 @@ namespace TmmConfig
 			m_bPartial = isdbTs.m_bPartial;
 			m_bEmergency = isdbTs.m_bEmergency;
 			m_iIipPid = isdbTs.m_iIipPid;
-			TMCC = isdbTs.TMCC;
+			m_bUseTmcc = isdbTs.m_bUseTmcc;
 			m_eGuardItv = isdbTs.m_eGuardItv;
-			m_eModeSpecial = isdbTs.m_eModeSpecial;
-			m_eLayerSpecial = isdbTs.m_eLayerSpecial;
+			m_eMode = isdbTs.m_eMode;
+			m_eLayerOther = isdbTs.m_eLayerOther;
 			// The source and the layer objects are taken over by reference, so both streams
 			// share them; a change to a layer shows in both.
 			m_Source = isdbTs.m_Source;
@@ -346,8 +332,8 @@ namespace TmmConfig
 			m_bPartial = extTs.partial;
 			m_bEmergency = extTs.emergency;
 			m_iIipPid = extTs.iip_pid;
-			TMCC = extTs.use_tmcc;
-			m_eLayerSpecial = extTs.layer_other;
+			m_bUseTmcc = extTs.use_tmcc;
+			m_eLayerOther = extTs.layer_other;
 			m_Source = new TTsInFile(extTs.in_file ?? "", extTs.ts_rate, extTs.has_tmcc);
 
 			// Layers are taken in XML order: A, B, C.
@@ -366,8 +352,8 @@ namespace TmmConfig
 			extTs.partial = m_bPartial;
 			extTs.emergency = m_bEmergency;
 			extTs.iip_pid = m_iIipPid;
-			extTs.use_tmcc = TMCC;
-			extTs.layer_other = m_eLayerSpecial;
+			extTs.use_tmcc = m_bUseTmcc;
+			extTs.layer_other = m_eLayerOther;
 			// An empty file name is left out, and FromXmlParams reads it back as "".
 			TTsInFile inFile = m_Source as TTsInFile;
 			if (inFile != null && inFile.TsFile != "")

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using XsIsdbTmm;
 
@@ -93,7 +92,6 @@ namespace TmmConfig
 		}
 
 		//Public methods
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Equals(TLayerParams config)
 		{
 			if (m_eLayer != config.m_eLayer)

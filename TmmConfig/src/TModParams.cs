@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using XsIsdbTmm;
 
 namespace TmmConfig
@@ -87,7 +86,6 @@ namespace TmmConfig
 		}
 
 		//Alle Unterparameter Vergleichen
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Equals(TModParams config)
 		{
 
@@ -167,23 +165,17 @@ namespace TmmConfig
 		{
 			ModulationParameters extParams = new ModulationParameters();
 
-			TIsdbTmmParams isdbTmm0Params = m_IsdbTmmParams; //verifiable reference (to be not null anymore)
-
-			if (isdbTmm0Params != null)
+			if (m_IsdbTmmParams != null)
 			{
-				TIsdbTmmParams isdbTmm0Paramsnotnull = isdbTmm0Params; //nicht NULL
-				extParams.IsdbTmm = isdbTmm0Paramsnotnull.ToXmlParams();
+				extParams.IsdbTmm = m_IsdbTmmParams.ToXmlParams();
 			}
 
-			TChanModParams chanModParams0 = m_ChanModParams0;
-			if (chanModParams0 != null)
+			if (m_ChanModParams0 != null)
 			{
-				TChanModParams chanModParams0notnull = chanModParams0; //not null
-				extParams.ChannelModelling.Add(chanModParams0notnull.ToXmlParams());
+				extParams.ChannelModelling.Add(m_ChanModParams0.ToXmlParams());
 			}
 
-			TIqOutput iqOuput = m_IqOutput;
-			extParams.IqOutput = iqOuput.ToXmlParams();
+			extParams.IqOutput = m_IqOutput.ToXmlParams();
 			return extParams;
 		}
 	}

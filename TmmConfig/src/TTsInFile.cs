@@ -36,7 +36,7 @@ namespace TmmConfig
         /// <summary>
         /// TS rate in bits per sec.
         /// </summary>
-        private int TmmTsInfo
+        private int TsRate_rw
         {
             // Private pass-through to m_TsRate. The public virtual TsRate reaches the field only
             // through this property.
@@ -48,8 +48,8 @@ namespace TmmConfig
         /// </summary>
         public virtual int TsRate
         {
-            set { TmmTsInfo = value; }
-            get { return TmmTsInfo; }
+            set { TsRate_rw = value; }
+            get { return TsRate_rw; }
         }
 
         /// <summary>
@@ -109,9 +109,8 @@ namespace TmmConfig
                 return false;
 
             TTsInFile fconfig = (TTsInFile)config;
-            string infile = (string)fconfig.m_sTsFile;
             // String != compares contents, but null and the empty string still differ.
-            if (m_sTsFile != infile) { return false; }
+            if (m_sTsFile != fconfig.m_sTsFile) { return false; }
             if (TsRate != fconfig.TsRate) { return false; }
             if (HasTmcc != fconfig.HasTmcc) { return false; }
             return true;
