@@ -30,7 +30,7 @@ namespace TmmControls
             IsSvc = false;
             IsSvcComp = false;
         }
-    };
+    }
 
     public class TciLayerSelNode : TciConfigNode
     {
@@ -107,8 +107,8 @@ namespace TmmControls
         }
 
         /// <summary>
-        /// Returns 0 when the other node is also a TciLayerSelNode (~(-1) is 0) and -1 for any
-        /// other node type, so two layer rows always compare as equal.
+        /// Returns 0 when the other node is also a TciLayerSelNode and -1 for any other node type,
+        /// so two layer rows always compare as equal.
         /// </summary>
         public override int CompareTo(TciConfigNode otherNode)
         {
@@ -116,7 +116,7 @@ namespace TmmControls
 
             if ((otherNode as TciLayerSelNode) != null)
             {
-                diff = ~diff;
+                diff = 0;
             }
             return diff;
         }
@@ -130,7 +130,7 @@ namespace TmmControls
             }
         }
 
-        private LayerSelInfo LayerSelection;
+        private LayerSelInfo SelInfo;
         /// <summary>
         /// Builds one row with seven sub-items and fills the first six with the PID, name, rate and
         /// three layer checkboxes, in the same column order the control creates.
@@ -139,7 +139,7 @@ namespace TmmControls
         {
             try
             {
-                LayerSelection = new LayerSelInfo();
+                SelInfo = new LayerSelInfo();
                 StyleFromParent = false;
                 // The sub-items must exist before the typed properties below assign to SubItems[0]
                 // to SubItems[5], or those index writes would fail.
@@ -178,12 +178,12 @@ namespace TmmControls
             {
                 do
                 {
-                    TreeListViewSubItem Disposable_Item = (TreeListViewSubItem)(SubItems[0]);
+                    TreeListViewSubItem item = SubItems[0];
                     SubItems.RemoveAt(0);
 
-                    if (Disposable_Item != null)
+                    if (item != null)
                     {
-                        Disposable_Item.Dispose();
+                        item.Dispose();
                     }
                 }
                 while (SubItems.Count > 0);
@@ -193,12 +193,12 @@ namespace TmmControls
             {
                 do
                 {
-                    TreeListViewNode Disposable_Item = (TreeListViewNode)(Nodes[0]);
+                    TreeListViewNode item = Nodes[0];
                     Nodes.RemoveAt(0);
 
-                    if (Disposable_Item != null)
+                    if (item != null)
                     {
-                        Disposable_Item.Dispose();
+                        item.Dispose();
                     }
                 }
                 while (Nodes.Count > 0);
@@ -212,12 +212,12 @@ namespace TmmControls
         public LayerSelInfo GetLayerSelection()
         {
             LayerSelInfo layerSel = new LayerSelInfo();
-            layerSel.Pid = LayerSelection.Pid;
-            layerSel.SvcCompName = LayerSelection.SvcCompName;
-            layerSel.Rate = LayerSelection.Rate;
-            layerSel.A = LayerSelection.A;
-            layerSel.B = LayerSelection.B;
-            layerSel.C = LayerSelection.C;
+            layerSel.Pid = SelInfo.Pid;
+            layerSel.SvcCompName = SelInfo.SvcCompName;
+            layerSel.Rate = SelInfo.Rate;
+            layerSel.A = SelInfo.A;
+            layerSel.B = SelInfo.B;
+            layerSel.C = SelInfo.C;
             return layerSel;
         }
 
@@ -227,12 +227,12 @@ namespace TmmControls
         /// </summary>
         public void SetLayerSelection(LayerSelInfo layerSel)
         {
-            LayerSelection.Pid = layerSel.Pid;
-            LayerSelection.SvcCompName = layerSel.SvcCompName;
-            LayerSelection.Rate = layerSel.Rate;
-            LayerSelection.A = layerSel.A;
-            LayerSelection.B = layerSel.B;
-            LayerSelection.C = layerSel.C;
+            SelInfo.Pid = layerSel.Pid;
+            SelInfo.SvcCompName = layerSel.SvcCompName;
+            SelInfo.Rate = layerSel.Rate;
+            SelInfo.A = layerSel.A;
+            SelInfo.B = layerSel.B;
+            SelInfo.C = layerSel.C;
             UpdateSubItems();
         }
 
@@ -242,7 +242,7 @@ namespace TmmControls
         /// </summary>
         public void UpdateSubItems()
         {
-            int pid = LayerSelection.Pid;
+            int pid = SelInfo.Pid;
             if (pid < 0)
             {
                 SubItemPid.ItemInfo = "";
@@ -256,13 +256,13 @@ namespace TmmControls
                 SubItemLayerA.Visible = true;
                 SubItemLayerB.Visible = true;
                 SubItemLayerC.Visible = true;
-                SubItemLayerA.CheckState = LayerSelection.A;
-                SubItemLayerB.CheckState = LayerSelection.B;
-                SubItemLayerC.CheckState = LayerSelection.C;
+                SubItemLayerA.CheckState = SelInfo.A;
+                SubItemLayerB.CheckState = SelInfo.B;
+                SubItemLayerC.CheckState = SelInfo.C;
             }
 
-            SubItemSvcComp.ItemInfo = LayerSelection.SvcCompName;
-            int rate = LayerSelection.Rate;
+            SubItemSvcComp.ItemInfo = SelInfo.SvcCompName;
+            int rate = SelInfo.Rate;
             // Groups thousands with commas and always shows at least one digit, e.g. 1234567
             // becomes "1,234,567" and 0 becomes "0".
             SubItemRate.ItemInfo = (rate).ToString("###,###,##0");
@@ -281,31 +281,22 @@ namespace TmmControls
         {
             if (column == 3)
             {
-                bool newState = (!SubItemLayerA.CheckState);
-                {
-                    SubItemLayerA.CheckState = newState;
-                }
+                SubItemLayerA.CheckState = !SubItemLayerA.CheckState;
                 // The stored flag is read back from the checkbox so the data and the displayed
                 // state stay the same.
-                LayerSelection.A = SubItemLayerA.CheckState;
+                SelInfo.A = SubItemLayerA.CheckState;
             }
             else
             if (column == 4)
             {
-                bool newState = (!SubItemLayerB.CheckState);
-                {
-                    SubItemLayerB.CheckState = newState;
-                }
-                LayerSelection.B = SubItemLayerB.CheckState;
+                SubItemLayerB.CheckState = !SubItemLayerB.CheckState;
+                SelInfo.B = SubItemLayerB.CheckState;
             }
             else
             if (column == 5)
             {
-                bool newState = (!SubItemLayerC.CheckState);
-                {
-                    SubItemLayerC.CheckState = newState;
-                }
-                LayerSelection.C = SubItemLayerC.CheckState;
+                SubItemLayerC.CheckState = !SubItemLayerC.CheckState;
+                SelInfo.C = SubItemLayerC.CheckState;
             }
             else
             {
@@ -334,9 +325,9 @@ namespace TmmControls
         /// Only the true path releases anything. base.Dispose runs in finally so the base cleanup
         /// still happens if releasing children throws.
         /// </summary>
-        protected virtual void Dispose(bool Cleanup_Flag)
+        protected virtual void Dispose(bool disposing)
         {
-            if (Cleanup_Flag)
+            if (disposing)
             {
                 try
                 {
@@ -371,17 +362,17 @@ namespace TmmControls
             }
         }
 
-        TciConfigNode _ContextMenulayerSelNode;
+        TciConfigNode _ContextMenuLayerSelNode;
 
-        TciConfigNode ContextMenulayerSelNode
+        TciConfigNode ContextMenuLayerSelNode
         {
             get
             {
-                return _ContextMenulayerSelNode;
+                return _ContextMenuLayerSelNode;
             }
             set
             {
-                _ContextMenulayerSelNode = value;
+                _ContextMenuLayerSelNode = value;
             }
         }
 
@@ -515,7 +506,7 @@ namespace TmmControls
             {
                 do
                 {
-                    TreeListViewNode DisposableItem = (TreeListViewNode)treeListView1.Nodes[0];
+                    TreeListViewNode DisposableItem = treeListView1.Nodes[0];
                     treeListView1.Nodes.RemoveAt(0);
 
                     if (DisposableItem != null)
@@ -592,9 +583,9 @@ namespace TmmControls
             UpdateColors(idx);
 
             // Add event handler.
-            node.LayerSelNodeChanged += new EventHandler(OnlayerSelNodeChanged);
+            node.LayerSelNodeChanged += new EventHandler(OnLayerSelNodeChanged);
 
-            if (true == suspend)
+            if (suspend)
             {
                 treeListView1.ResumeUpdate();
             }
@@ -618,7 +609,7 @@ namespace TmmControls
             return false;
         }
 
-        private void OnlayerSelNodeChanged(object sender, EventArgs e)
+        private void OnLayerSelNodeChanged(object sender, EventArgs e)
         {
             OnLayerSelectionChanged(e);
         }
@@ -635,12 +626,12 @@ namespace TmmControls
                 {
                     do
                     {
-                        TreeListViewNode Disposable_Item = (TreeListViewNode)(treeListView1.Nodes[0]);
+                        TreeListViewNode DisposableItem = treeListView1.Nodes[0];
                         treeListView1.Nodes.RemoveAt(0);
 
-                        if (Disposable_Item != null)
+                        if (DisposableItem != null)
                         {
-                            Disposable_Item.Dispose();
+                            DisposableItem.Dispose();
                         }
                     }
                     while (treeListView1.Nodes.Count > 0);
@@ -787,13 +778,13 @@ namespace TmmControls
             TciConfigNode p = treeListView1.SelectedNode as TciConfigNode;
             bool bMoveUp = false;
             bool bMoveDown = false;
-            bool bSort = false;
+            bool bRemove = false;
 
-            // The exact type is tested, so a subclass of TciLayerSelNode would disable sort and
+            // The exact type is tested, so a subclass of TciLayerSelNode would disable remove and
             // move.
             if ((p != null) && (p.GetType() == typeof(TciLayerSelNode)))
             {
-                bSort = true;
+                bRemove = true;
                 bMoveDown = (p.NextNode != null);
                 bMoveUp = p.PrevNode != null;
             }
@@ -801,13 +792,13 @@ namespace TmmControls
             {
                 bMoveDown = false;
                 bMoveUp = false;
-                bSort = false;
+                bRemove = false;
             }
 
             if (EnableControls != null)
             {
                 // The first and last flags are always true, whatever is selected.
-                EnableControls(true, bSort, bMoveUp, bMoveDown, true);
+                EnableControls(true, bRemove, bMoveUp, bMoveDown, true);
             }
         }
 
@@ -840,27 +831,25 @@ namespace TmmControls
         private void SortPaths(TciConfigNode node)
         {
             treeListView1.SuspendUpdate();
-            uint j;
-
             int result;
             for (int i = treeListView1.Nodes.Count - 1; i >= 0; --i)
             {
-                for (j = 1; j <= i; ++j)
+                for (int j = 1; j <= i; ++j)
                 {
                     // j runs from 1 to i, so j-1 is never negative, and an empty list skips the
                     // inner loop.
-                    TciConfigNode tempNode1 = (TciConfigNode)treeListView1.Nodes[(int)j];
-                    TciConfigNode tempNode2 = (TciConfigNode)treeListView1.Nodes[(int)j - 1];
+                    TciConfigNode tempNode1 = (TciConfigNode)treeListView1.Nodes[j];
+                    TciConfigNode tempNode2 = (TciConfigNode)treeListView1.Nodes[j - 1];
                     bool bTempNode1State = tempNode1.Checked;
                     bool bTempNode2State = tempNode2.Checked;
                     result = tempNode2.CompareTo(tempNode1);
                     if (result > 0)//sort the two nodes.
                     {
-                        treeListView1.Nodes.RemoveAt((int)j);
-                        treeListView1.Nodes.RemoveAt((int)j - 1);
+                        treeListView1.Nodes.RemoveAt(j);
+                        treeListView1.Nodes.RemoveAt(j - 1);
 
-                        treeListView1.Nodes.Insert((int)j - 1, tempNode1);
-                        treeListView1.Nodes.Insert((int)j, tempNode2);
+                        treeListView1.Nodes.Insert(j - 1, tempNode1);
+                        treeListView1.Nodes.Insert(j, tempNode2);
 
                         tempNode1.Checked = bTempNode1State;
                         tempNode2.Checked = bTempNode2State;

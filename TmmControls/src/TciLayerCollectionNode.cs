@@ -17,7 +17,7 @@ namespace TmmControls
     {
         public event EventHandler LayerParamsChanged;
 
-        protected void raise_LayerParamsChanged(object sender, EventArgs e)
+        protected void RaiseLayerParamsChanged(object sender, EventArgs e)
         {
             EventHandler handler = LayerParamsChanged;
             if (handler != null)
@@ -68,15 +68,15 @@ namespace TmmControls
             StyleFromParent = false;
             // These captions must match the column order used by TciLayerNode's subitem indexes 0
             // to 5.
-            TciDummySubItem[] tmprSubItems = new TciDummySubItem[6];
-            tmprSubItems[0] = new TciDummySubItem("Layer");
-            tmprSubItems[1] = new TciDummySubItem("#Segments");
-            tmprSubItems[2] = new TciDummySubItem("Modulation");
-            tmprSubItems[3] = new TciDummySubItem("Code rate");
-            tmprSubItems[4] = new TciDummySubItem("Time Intlv");
-            tmprSubItems[5] = new TciDummySubItem("Rate (bps)");
+            TciDummySubItem[] headerSubItems = new TciDummySubItem[6];
+            headerSubItems[0] = new TciDummySubItem("Layer");
+            headerSubItems[1] = new TciDummySubItem("#Segments");
+            headerSubItems[2] = new TciDummySubItem("Modulation");
+            headerSubItems[3] = new TciDummySubItem("Code rate");
+            headerSubItems[4] = new TciDummySubItem("Time Intlv");
+            headerSubItems[5] = new TciDummySubItem("Rate (bps)");
             
-            SubItems.AddRange(tmprSubItems);
+            SubItems.AddRange(headerSubItems);
 
             // this node does not have any checkbox
             CheckBoxVisible = false;   
@@ -170,7 +170,7 @@ namespace TmmControls
             }
 
             // One change event is raised for the whole rebuild; SetLayerParams itself raises none.
-            raise_LayerParamsChanged(this, EventArgs.Empty);
+            RaiseLayerParamsChanged(this, EventArgs.Empty);
 
             if (TreeListView != null)
                 TreeListView.ResumeUpdate();
@@ -264,7 +264,7 @@ namespace TmmControls
         /// </summary>
         private void OnLayerParamsChanged(object sender, EventArgs e)
         {
-            raise_LayerParamsChanged(this, e);
+            RaiseLayerParamsChanged(this, e);
         }
 
         //--------------------------------------------------------

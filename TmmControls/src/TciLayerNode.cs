@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using LidorSystems.IntegralUI.Lists;
-using LidorSystems.IntegralUI.Collections;
 
 using XsIsdbTmm;
 using TmmConfig;
@@ -21,7 +20,7 @@ namespace TmmControls {
         private TLayerParams LayerParams;
         private bool UseTmcc;
 
-        protected void raise_LayerParamsChanged(object sender, EventArgs e)
+        protected void RaiseLayerParamsChanged(object sender, EventArgs e)
         {
             EventHandler handler = LayerParamsChanged;
             if (handler != null)
@@ -37,38 +36,38 @@ namespace TmmControls {
         /// </summary>
         private TciSubItemItemInfo   SubItemLayerId {
             get {  return (TciSubItemItemInfo)   SubItems[0]; }
-            set { ((ObjectCollection)SubItems)[0] = value; }
+            set { SubItems[0] = value; }
         }
 
         private TciSubItemUpDownNum   SubItemNumSegm {
             get {  return (TciSubItemUpDownNum)   SubItems[1]; }
-            set { ((ObjectCollection)SubItems)[1] = value; }
+            set { SubItems[1] = value; }
         }
 
         private TciSubItemLayerModulation SubItemLayerMod {
             get {  return (TciSubItemLayerModulation) SubItems[2]; }
-            set { ((ObjectCollection)SubItems)[2] = value; }
+            set { SubItems[2] = value; }
         }
 
         private TciSubItemLayerCodeRate SubItemLayerCod  {
             get {  return (TciSubItemLayerCodeRate) SubItems[3]; }
-            set { ((ObjectCollection)SubItems)[3] = value; }
+            set { SubItems[3] = value; }
         }
 
         private TciSubItemLayerTimeIntlv SubItemTimeItl {
             get {  return (TciSubItemLayerTimeIntlv) SubItems[4]; }
-            set { ((ObjectCollection)SubItems)[4] = value; }
+            set { SubItems[4] = value; }
         }
 
         private TciSubItemItemInfo SubItemRateInfo {
             get { return (TciSubItemItemInfo) SubItems[5]; }
-            set { ((ObjectCollection)SubItems)[5] = value; }
+            set { SubItems[5] = value; }
         }
 
 
         /// <summary>
-        /// Layer nodes only compare equal (0) to other layer nodes, because ~(-1) is 0; any other
-        /// node type sorts before them with -1.
+        /// Layer nodes only compare equal (0) to other layer nodes; any other node type sorts
+        /// before them with -1.
         /// </summary>
         public override int CompareTo(TciConfigNode otherNode)
         {
@@ -76,7 +75,7 @@ namespace TmmControls {
 
             TciLayerNode otherLayer = otherNode as TciLayerNode;
             if (otherLayer != null) {
-                ret = ~ret;
+                ret = 0;
             }
 
             return ret;
@@ -240,13 +239,11 @@ namespace TmmControls {
 
         public void SetLayerInfo(TIsdbTmmLayerInfo LayerInfo)
         {
-            decimal pos = decimal.MinValue;
             // A negative bitrate means no measurement and is shown as "n.a."; for example,
             // 12345678 is shown as "12,345,678".
             if (LayerInfo.Bitrate >= 0)
             {
-                pos = LayerInfo.Bitrate;
-                SubItemRateInfo.ItemInfo = pos.ToString("###,###,##0");
+                SubItemRateInfo.ItemInfo = LayerInfo.Bitrate.ToString("###,###,##0");
             }
             else
             {
@@ -319,11 +316,11 @@ namespace TmmControls {
             if (!UseTmcc)
             {
                 decimal DecimalValue = (decimal)e.Value;
-                if ((DecimalValue >= (decimal)CheckNumSegmMin) && (DecimalValue <= (decimal)CheckNumSegmMax))
+                if ((DecimalValue >= CheckNumSegmMin) && (DecimalValue <= CheckNumSegmMax))
                 {
                     LayerParams.NumSegments = decimal.ToInt32(DecimalValue);
                     e.Accepted = true;
-                    raise_LayerParamsChanged(this, e);
+                    RaiseLayerParamsChanged(this, e);
                 }
                 else
                 {
@@ -338,7 +335,7 @@ namespace TmmControls {
             {
                 LayerParams.CodeRate = (tIsdbtCodeRate)e.Value;
                 e.Accepted = true;
-                raise_LayerParamsChanged(this, e);
+                RaiseLayerParamsChanged(this, e);
             }
         }
 
@@ -350,7 +347,7 @@ namespace TmmControls {
             {
                 LayerParams.Modulation = (tIsdbtModulation)e.Value;
                 e.Accepted = true;
-                raise_LayerParamsChanged(this, e);
+                RaiseLayerParamsChanged(this, e);
             }
         }
 
@@ -362,7 +359,7 @@ namespace TmmControls {
             {
                 LayerParams.TimeInterleaving = (tIsdbtTimeInterleaving)e.Value;
                 e.Accepted = true;
-                raise_LayerParamsChanged(this, e);
+                RaiseLayerParamsChanged(this, e);
             }
         }
 

@@ -1,11 +1,8 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using System.Runtime.CompilerServices;
-using Microsoft.VisualBasic;
 
 using LidorSystems.IntegralUI;
-using LidorSystems.IntegralUI.Collections;
 using LidorSystems.IntegralUI.Lists;
 using LidorSystems.IntegralUI.Lists.TreeListView;
 using TmmConfig;
@@ -28,43 +25,43 @@ namespace TmmControls
         private TciSubItemItemInfo SubItemTsId
         {
             get { return (TciSubItemItemInfo)SubItems[0]; }
-            set { ((ObjectCollection)SubItems)[0] = value; }
+            set { SubItems[0] = value; }
         }
 
         private TciSubItemTsBcType SubItemBcType
         {
             get { return (TciSubItemTsBcType)SubItems[1]; }
-            set { ((ObjectCollection)SubItems)[1] = value; }
+            set { SubItems[1] = value; }
         }
 
         private TciSubItemUpDownNum SubItemIipPid
         {
             get { return (TciSubItemUpDownNum)SubItems[3]; }
-            set { ((ObjectCollection)SubItems)[3] = value; }
+            set { SubItems[3] = value; }
         }
 
         private TciSubItemItemInfo SubItemTuneInfo
         {
             get { return (TciSubItemItemInfo)SubItems[5]; }
-            set { ((ObjectCollection)SubItems)[5] = value; }
+            set { SubItems[5] = value; }
         }
 
         private TciSubItemCheckBox SubItemPartial
         {
-            get { return (TciSubItemCheckBox)SubItems[6]; }
-            set { ((ObjectCollection)SubItems)[6] = value; }
+            get { return (TciSubItemCheckBox)SubItems[(int)TColumns.cPartial]; }
+            set { SubItems[(int)TColumns.cPartial] = value; }
         }
 
         private TciSubItemCheckBox SubItemEmergency
         {
-            get { return (TciSubItemCheckBox)SubItems[7]; }
-            set { ((ObjectCollection)SubItems)[7] = value; }
+            get { return (TciSubItemCheckBox)SubItems[(int)TColumns.cEmergency]; }
+            set { SubItems[(int)TColumns.cEmergency] = value; }
         }
 
         private TciSubItemItemInfo SubItemInfile
         {
-            get { return (TciSubItemItemInfo)SubItems[8]; }
-            set { ((ObjectCollection)SubItems)[8] = value; }
+            get { return (TciSubItemItemInfo)SubItems[(int)TColumns.cInfile]; }
+            set { SubItems[(int)TColumns.cInfile] = value; }
         }
 
         public TciLayerCollectionNode LayersNode
@@ -246,10 +243,10 @@ namespace TmmControls
         //============================================================================
         public void SetTuningInfo(TmmConfig.TIsdbTmmTsInfo TsInfo)
         {
-            var nom = TsInfo.NumSegments;
+            var numSegments = TsInfo.NumSegments;
             // A negative segment count, sub-channel or frequency means no tuning data, shown as
             // "n.a."; layer info is still passed on either way.
-            if ((nom >= 0) && (TsInfo.SubChannel >= 0) && (TsInfo.TuningFreqMHz >= 0.0))
+            if ((numSegments >= 0) && (TsInfo.SubChannel >= 0) && (TsInfo.TuningFreqMHz >= 0.0))
             {
                 int subch = TsInfo.SubChannel;
                 double freq = TsInfo.TuningFreqMHz;
@@ -257,7 +254,7 @@ namespace TmmControls
                 // A full 13-segment stream shows only the frequency, e.g. 214.345 gives "214.345
                 // MHz"; any other count adds the sub-channel on a second line, e.g. "214.345
                 // MHz\n(Sc=5)".
-                if (nom == 13)
+                if (numSegments == 13)
                     SubItemTuneInfo.ItemInfo = freq.ToString("##0.000") + " MHz";
                 else
                     SubItemTuneInfo.ItemInfo = freq.ToString("##0.000") +
@@ -302,21 +299,21 @@ namespace TmmControls
         //============================================================================
         private void OnIipPidChanged(object sender, ValueChangedEventArgs e)
         {
-            var nomMin = 0;
-            var nomMax = 8190;
+            var pidMin = 0;
+            var pidMax = 8190;
 
             // When the edit is ignored because of recursion or TMCC, Accepted is left as the
             // sender set it; only an out-of-range value inside this branch is rejected explicitly.
             if ((PreventRecursion == false) && (UseTmcc == false))
             {
-                decimal nom = (decimal)e.Value;
+                decimal pid = (decimal)e.Value;
                 // Same range as the up-down control, 0 to 8190; for example 8190 is stored as
                 // 8190, while 8191 is refused and no event is raised.
-                if ((nom >= nomMin) && (nom <= nomMax))
+                if ((pid >= pidMin) && (pid <= pidMax))
                 {
                     // The range check above guarantees the value fits in an int, so ToInt32 cannot
                     // overflow here.
-                    IsdbtTsParams.IipPid = decimal.ToInt32(nom);
+                    IsdbtTsParams.IipPid = decimal.ToInt32(pid);
                     e.Accepted = true;
                     TsParamsChanged?.Invoke(this, e);
                     return;
@@ -361,16 +358,14 @@ namespace TmmControls
                 case (int)TColumns.cPartial:
                     if (UseTmcc)
                         return false;
-                    SubItemPartial.CheckState =
-                        ((SubItemPartial.CheckState == false) ? true : false);
+                    SubItemPartial.CheckState = !SubItemPartial.CheckState;
                     IsdbtTsParams.Partial = SubItemPartial.CheckState;
                     break;
 
                 case (int)TColumns.cEmergency:
                     if (UseTmcc)
                         return false;
-                    SubItemEmergency.CheckState =
-                        ((SubItemEmergency.CheckState == false) ? true : false);
+                    SubItemEmergency.CheckState = !SubItemEmergency.CheckState;
                     IsdbtTsParams.Emergency = SubItemEmergency.CheckState;
                     break;
 
@@ -395,26 +390,26 @@ namespace TmmControls
 
                     if (TsSourceDlg.ShowDialog() == DialogResult.OK)
                     {
-                        TIsdbtTs NewPlp = TsSourceDlg.GetTsParams();
+                        TIsdbtTs NewTs = TsSourceDlg.GetTsParams();
                         // Only file sources can be displayed, because SetTsParams casts the source
                         // to TTsInFile.
-                        if (NewPlp.Source.GetType() != typeof(TTsInFile))
+                        if (NewTs.Source.GetType() != typeof(TTsInFile))
                         {
                             throw (new ApplicationException("Unsupported PLP source"));
                         }
 
                         // Copy all settings.
 
-                        if ((NewPlp.Source.HasTmcc) && (NewPlp.UseTmcc))
+                        if ((NewTs.Source.HasTmcc) && (NewTs.UseTmcc))
                         {
-                            IsdbtTsParams.op_Assign(NewPlp);
+                            IsdbtTsParams.op_Assign(NewTs);
                         }
                         else
                         {
-                            IsdbtTsParams.Source = NewPlp.Source;
+                            IsdbtTsParams.Source = NewTs.Source;
                             IsdbtTsParams.UseTmcc = false;
                             for (int i = 0; i < IsdbtTsParams.Layers.Length; i++)
-                                IsdbtTsParams.Layers[i].Pids = NewPlp.Layers[i].Pids;
+                                IsdbtTsParams.Layers[i].Pids = NewTs.Layers[i].Pids;
                         }
 
                         // Pass all data to the controls.

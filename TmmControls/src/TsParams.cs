@@ -351,13 +351,13 @@ public class TsParams : TciBaseTlvControl
                     this.treeListView1.Nodes.Count-1 : 0);
 
 
-            LidorSystems.IntegralUI.Lists.Style.ListItemColorStyle    itemColorStyle3          = new ListItemColorStyle();
-            itemColorStyle3.BackColor     = Color.FromArgb(152, 204, 152);
-            itemColorStyle3.FillStyle = LidorSystems.IntegralUI.Style.FillStyle.All;
+            LidorSystems.IntegralUI.Lists.Style.ListItemColorStyle    oddLayersColorStyle          = new ListItemColorStyle();
+            oddLayersColorStyle.BackColor     = Color.FromArgb(152, 204, 152);
+            oddLayersColorStyle.FillStyle = LidorSystems.IntegralUI.Style.FillStyle.All;
 
-            LidorSystems.IntegralUI.Lists.Style.ListItemColorStyle    itemColorStyle4          = new ListItemColorStyle();
-            itemColorStyle4.BackColor     = Color.FromArgb(168, 204, 204);
-            itemColorStyle4.FillStyle = LidorSystems.IntegralUI.Style.FillStyle.All;
+            LidorSystems.IntegralUI.Lists.Style.ListItemColorStyle    evenLayersColorStyle          = new ListItemColorStyle();
+            evenLayersColorStyle.BackColor     = Color.FromArgb(168, 204, 204);
+            evenLayersColorStyle.FillStyle = LidorSystems.IntegralUI.Style.FillStyle.All;
 
 
             // Only rows from idx onward are recoloured, because rows before an inserted or removed
@@ -372,16 +372,16 @@ public class TsParams : TciBaseTlvControl
                     node.SetColorStyles(EvenNormalStyle, EvenHoverStyle, 
                         EvenSelectedStyle, EvenFocusedStyle);
 
-                    node.LayersNode.SetColorStyles(itemColorStyle4, itemColorStyle4, 
-                        itemColorStyle4, itemColorStyle4);
+                    node.LayersNode.SetColorStyles(evenLayersColorStyle, evenLayersColorStyle, 
+                        evenLayersColorStyle, evenLayersColorStyle);
                 }
                 else
                 {
                     node.SetColorStyles(OddNormalStyle, OddHoverStyle, 
                         OddSelectedStyle, OddFocusedStyle);
 
-                    node.LayersNode.SetColorStyles(itemColorStyle3, itemColorStyle3, 
-                        itemColorStyle3, itemColorStyle3);
+                    node.LayersNode.SetColorStyles(oddLayersColorStyle, oddLayersColorStyle, 
+                        oddLayersColorStyle, oddLayersColorStyle);
                 }
             }
         }
@@ -592,11 +592,7 @@ public class TsParams : TciBaseTlvControl
                 else if (node.GetType() == typeof(TciTsNode) &&
                          this.treeListView1.Nodes.Count < MaxNumTss)
                 {
-                    // This idx is not used. The new TS is appended at the end, the same as with no
-                    // node selected.
-                    int idx = this.treeListView1.Nodes.IndexOf( 
-                        this.ContextMenuTsNode );
-
+                    // The new TS is appended at the end, the same as with no node selected.
                     TciConfigNode tsNode = this.AddTs(-1);
                     this.treeListView1.OpenSubItem(tsNode.SubItems[0], false);
                     tsNode.ExpandAll();
@@ -617,10 +613,7 @@ public class TsParams : TciBaseTlvControl
                     TciLayerCollectionNode tmp = 
                         (TciLayerCollectionNode) node.Parent;
 
-                    // This return value is not used. The new layer is appended at the end of the
-                    // parent collection.
-                    tmp.Nodes.IndexOf(node);
-
+                    // The new layer is appended at the end of the parent collection.
                     TciConfigNode layerNode = tmp.AddLayer(-1);
                     this.treeListView1.OpenSubItem(layerNode.SubItems[0], false);
 
@@ -981,27 +974,27 @@ public class TsParams : TciBaseTlvControl
         {
             TciConfigNode node = this.treeListView1.SelectedNode as TciConfigNode;
             bool moveDown, moveUp;
-            bool visible;
+            bool remove;
 
 			// Remove and move are only enabled for a selected TS row; move up and move down depend
 			// on whether the row has a neighbour above or below. Insert and sort are always
 			// enabled.
 			if (node != null && node.GetType() == typeof(TciTsNode))
             {
-                visible = true;
-				moveDown = ((node.NextNode != null) ? true : false);
-				moveUp = ((node.PrevNode != null) ? true : false);
+                remove = true;
+				moveDown = node.NextNode != null;
+				moveUp = node.PrevNode != null;
             }
             else
             {
 				moveDown = false;
 				moveUp = false;
-				visible = false;
+				remove = false;
             }
 
             if (this.EnableControls != null)
 				this.EnableControls(true,				// insertItem
-                                    visible,			// removeItem
+                                    remove,				// removeItem
                                     moveUp,				// moveUpItem
                                     moveDown,			// moveDownItem
 									true);				// sortItems
