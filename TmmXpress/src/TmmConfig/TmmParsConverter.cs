@@ -67,10 +67,10 @@ namespace TmmConfig
         public static unsafe void TmmParsToDtIsdbTmmPars(TIsdbTmmParams @params, TIqOutput iqOut, Dtapi.DtIsdbTmmPars *pDtPars)
         {
             if (pDtPars == null) return;    // silently ignore
-            Module1.alk(pDtPars);
+            DtParsMemory.AllocTsPars(pDtPars);
             pDtPars->m_Bandwidth  = (int)@params.Bandwidth;
             pDtPars->m_SubChannel = @params.SubChannel;
-            pDtPars->m_Tss        = (int)@params.Tss.Count;
+            pDtPars->m_Tss        = @params.Tss.Count;
             for (int i=0; i<@params.Tss.Count; i++) // for all Ts
             {
                 Dtapi.DtIsdbtPars* pTsPars = &(pDtPars->m_Tspars[i]);

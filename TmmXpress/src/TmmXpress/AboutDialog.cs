@@ -60,7 +60,6 @@ namespace TmmXpress
 		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>
-		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
 		protected override void Dispose( bool disposing )
 		{
 			// Owned components are released only on explicit disposal. The base class is always

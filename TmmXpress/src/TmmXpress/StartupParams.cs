@@ -73,7 +73,7 @@ namespace TmmXpress
 
 		private static void ShowUsage( bool error, String message )
 		{
-			String usage = message + $"\nUsage:\n";
+			String usage = message + "\nUsage:\n";
 			usage += "  TmmXpress [-f config_file]";
 
 			if( error == true )

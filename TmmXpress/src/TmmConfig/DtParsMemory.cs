@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace TmmConfig
 {
-    public static class Module1
+    public static class DtParsMemory
     {
         /// <summary>
         /// The most TSs there can be: the TS list holds at most 14.
@@ -13,7 +13,7 @@ namespace TmmConfig
         /// Gives m_Tspars zeroed room for the most TSs when it has none. The caller frees it with
         /// Marshal.FreeHGlobal.
         /// </summary>
-        public static unsafe void alk(Dtapi.DtIsdbTmmPars* pDtPars)
+        public static unsafe void AllocTsPars(Dtapi.DtIsdbTmmPars* pDtPars)
         {
             if (pDtPars->m_Tspars != null)
                 return;
