@@ -102,9 +102,9 @@ namespace TmmConfig
 			{
 				// Each stream gets its own TIsdbtTs, but its layers and source stay shared through
 				// TIsdbtTs.op_Assign.
-				TIsdbtTs tstmp = new TIsdbtTs(0);
-				tstmp.op_Assign((TIsdbtTs)isdbTmmParams.m_Tss[i]);
-				m_Tss.Add(tstmp);
+				TIsdbtTs ts = new TIsdbtTs(0);
+				ts.op_Assign((TIsdbtTs)isdbTmmParams.m_Tss[i]);
+				m_Tss.Add(ts);
 			}
 
 			return this;
